@@ -43,7 +43,7 @@ namespace ConsoleDataScripter
                 }
 
 
-                DataScripterLibrary.Scripter.Script(config);
+                new DataScripterLibrary.TsqlScripter().Script(config);
             }
         }
     }

@@ -34,15 +34,15 @@ namespace DataScripterLibrary
             // prepare fields
             if (tableSetting.FieldList != "*")
             {
-                // A list such as "a,b," splits to "a", "b" and "", which becomes "a, b, " and then
-                // "a, b," after the cut below. That leftover comma is removed further down.
+                // A list such as "a,b," splits to "a", "b" and "", which becomes "a, b, , " and then
+                // "a, b," after the cut and trim below. That leftover comma is removed further down.
                 foreach (string s in tableSetting.FieldList.Split(','))
                 {
                     fieldList += s + ", ";
                 }
 
                 // remove last comma
-                fieldList = fieldList.Substring(0, fieldList.Length - 2);
+                fieldList = fieldList.Substring(0, fieldList.Length - 2).TrimEnd();
             }
             else
             {
