@@ -6,6 +6,8 @@ set -e
 if ! command -v pg_ctlcluster >/dev/null; then
   apt-get update && apt-get install -y postgresql
 fi
+# A socket lock left by a server that no longer answers (say, from an image) would stop the start.
+pg_isready -q || rm -f /var/run/postgresql/.s.PGSQL.*
 service postgresql start
 user=$(id -un)
 # exists CATALOG COLUMN VALUE: whether the catalog has a row whose column holds the value.
