@@ -133,21 +133,25 @@ namespace DataScripter.Tests
         }
 
         [Fact]
-        public void StaticScripterScriptsATable()
+        public void StaticScripterScriptsEveryTableIntoItsOneFile()
         {
             MakeTable("static");
             Config config = new Config { ConnectionString = Connection, OutputFile = Path.Combine(folder, "static.sql") };
             config.Tables.Add(new TableSettings { FieldList = "*", IdentityInsert = true, TableName = "static", WhereClause = "id = 2" });
+            config.Tables.Add(new TableSettings { FieldList = "id", TableName = "static", WhereClause = "id = 1" });
             Scripter.Script(config);
 
             string script = Output("static.sql");
             Assert.Contains("SET IDENTITY_INSERT static ON", script);
             Assert.Contains("    (id, big, amount, ratio, made, note)", script);
-            Assert.Equal(1, Count(script, "INSERT INTO static"));
+            Assert.Equal(2, Count(script, "INSERT INTO static"));
+
+            config.OutputFile = Path.Combine(folder, "missing", "static.sql");
+            Assert.Throws<IOException>(() => Scripter.Script(config));
         }
 
         [Fact]
-        public void TrailingCommaOfTheFieldsAndABlankWhereClauseStillScriptEveryRow()
+        public void TrailingCommaAndABlankWhereClauseStillScriptEveryRowButAWriteFailureThrows()
         {
             MakeTable("tail_comma");
             Config config = new Config { ConnectionString = Connection, OutputFile = Path.Combine(folder, "tail_comma.sql") };
@@ -156,6 +160,9 @@ namespace DataScripter.Tests
 
             string script = Output("tail_comma.sql");
             Assert.Equal(2, Count(script, "    (id, note)"));
+
+            config.OutputFile = Path.Combine(folder, "missing", "tail_comma.sql");
+            Assert.Throws<IOException>(() => new TsqlScripter().Script(config));
         }
     }
 }

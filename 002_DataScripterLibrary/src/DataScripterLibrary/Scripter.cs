@@ -11,10 +11,13 @@ namespace DataScripterLibrary
     public class Scripter
     {
         /// <summary>
-        /// Each table is written in turn to the same output file.
+        /// Each table is written in turn to the same output file, which is replaced first unless
+        /// appending.
         /// </summary>
         public static void Script(Config config)
         {
+            if (!config.AppendToFile && File.Exists(config.OutputFile))
+                File.Delete(config.OutputFile);
             foreach (TableSettings tableSetting in config.Tables)
                 ScriptTable(config, tableSetting);
         }
@@ -104,7 +107,8 @@ namespace DataScripterLibrary
                 sb.AppendFormat("{1}SET IDENTITY_INSERT {0} OFF{1}{1}", tableSetting.TableName, Environment.NewLine);
 
             // Save to text file
-            Scripter.SaveTextFile(config.OutputFile, sb.ToString(), config.AppendToFile);
+            if (!Scripter.SaveTextFile(config.OutputFile, sb.ToString(), true))
+                throw new IOException("Could not write " + config.OutputFile);
         }
 
         private static String Enquote(String s)
@@ -132,8 +136,8 @@ namespace DataScripterLibrary
             return SaveTextFile(filePath, fileContent, false);
         }
         /// <summary>
-        /// Any exception while writing is swallowed and reported only as false, and the return
-        /// value of this call is not checked.
+        /// Any exception while writing is reported only as false, which the caller turns into an
+        /// IOException.
         /// </summary>
         private static bool SaveTextFile(String filePath, String fileContent, Boolean append) {
             StreamWriter writer = null;

@@ -124,7 +124,10 @@ namespace DataScripterLibrary
             }
 
             // Appends so that every table's statements build up in one file.
-            SaveTextFile(config.OutputFile, sb.ToString(), true);
+            if (!SaveTextFile(config.OutputFile, sb.ToString(), true))
+            {
+                throw new IOException("Could not write " + config.OutputFile);
+            }
         }
 
         private string GetFieldName(string s)
