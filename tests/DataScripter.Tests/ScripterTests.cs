@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DataScripterLibrary;
@@ -136,6 +137,7 @@ namespace DataScripter.Tests
         public void StaticScripterScriptsEveryTableIntoItsOneFile()
         {
             MakeTable("static");
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Config config = new Config { ConnectionString = Connection, OutputFile = Path.Combine(folder, "static.sql") };
             config.Tables.Add(new TableSettings { FieldList = "*", IdentityInsert = true, TableName = "static", WhereClause = "id = 2" });
             config.Tables.Add(new TableSettings { FieldList = "id", TableName = "static", WhereClause = "id = 1" });
@@ -144,6 +146,7 @@ namespace DataScripter.Tests
             string script = Output("static.sql");
             Assert.Contains("SET IDENTITY_INSERT static ON", script);
             Assert.Contains("    (id, big, amount, ratio, made, note)", script);
+            Assert.Contains("\t1.00, ", script);
             Assert.Equal(2, Count(script, "INSERT INTO static"));
 
             config.OutputFile = Path.Combine(folder, "missing", "static.sql");
@@ -151,15 +154,17 @@ namespace DataScripter.Tests
         }
 
         [Fact]
-        public void TrailingCommaAndABlankWhereClauseStillScriptEveryRowButAWriteFailureThrows()
+        public void TrailingCommaBlankWhereClauseAndDecimalCommaCultureStillScriptEveryRowButAWriteFailureThrows()
         {
             MakeTable("tail_comma");
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Config config = new Config { ConnectionString = Connection, OutputFile = Path.Combine(folder, "tail_comma.sql") };
-            config.Tables.Add(new TableSettings { FieldList = "id,note,", TableName = "tail_comma", WhereClause = "  " });
+            config.Tables.Add(new TableSettings { FieldList = "id,amount,", TableName = "tail_comma", WhereClause = "  " });
             new TsqlScripter().Script(config);
 
             string script = Output("tail_comma.sql");
-            Assert.Equal(2, Count(script, "    (id, note)"));
+            Assert.Equal(2, Count(script, "    (id, amount)"));
+            Assert.Contains("\t12.50" + Environment.NewLine, script);
 
             config.OutputFile = Path.Combine(folder, "missing", "tail_comma.sql");
             Assert.Throws<IOException>(() => new TsqlScripter().Script(config));

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Data;
+using System.Globalization;
 using DataScripter.Common.Data;
 using System.IO;
 using Microsoft.VisualBasic;
@@ -88,7 +89,7 @@ namespace DataScripterLibrary
                         row.Table.Columns[column].DataType == typeof(float) |
                         row.Table.Columns[column].DataType == typeof(double))
                         // Numerc, no quote
-                        value = row[column].ToString();
+                        value = Convert.ToString(row[column], CultureInfo.InvariantCulture);
                     else
                         // Otherwise, add quote
                         value = "'" + Enquote(row[column].ToString()) + "'";

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using DataScripter.Common.Data;
@@ -100,8 +101,8 @@ namespace DataScripterLibrary
                     else if (row.Table.Columns[fieldName].DataType == typeof(decimal) || row.Table.Columns[fieldName].DataType == typeof(int) || row.Table.Columns[fieldName].DataType == typeof(long) ||
                         row.Table.Columns[fieldName].DataType == typeof(float) || row.Table.Columns[fieldName].DataType == typeof(double))
                     {
-                        // Numeric types are written unquoted.
-                        dataValue = row[fieldName].ToString();
+                        // Numeric types are written unquoted, with a decimal point whatever the culture.
+                        dataValue = Convert.ToString(row[fieldName], CultureInfo.InvariantCulture);
                     }
                     else
                     {
