@@ -35,8 +35,8 @@ namespace DataScripterLibrary
                 //Select specified fields
                 foreach (String field in tableSetting.FieldList.Split(','))
                     fields  = fields + field + ", ";
-                // remove the last 2 characters
-                fields = fields.Substring(0, fields.Length - 2);
+                // remove the last 2 characters, and the comma left by a trailing empty field
+                fields = fields.Substring(0, fields.Length - 2).TrimEnd().TrimEnd(',');
             }
             else
                 fields = tableSetting.FieldList;
