@@ -29,7 +29,7 @@ namespace DataScripterLibrary
         {
             StringBuilder sb = new StringBuilder();
             string fieldList = "";
-            string whereClause = "";
+            string sql = "";
             DataTable table;
 
             // prepare fields
@@ -57,14 +57,14 @@ namespace DataScripterLibrary
 
             if (tableSetting.WhereClause != null && tableSetting.WhereClause.Trim().Length > 0)
             {
-                whereClause = string.Format("SELECT {0} FROM {1} WHERE {2}", fieldList, tableSetting.TableName, tableSetting.WhereClause);
+                sql = string.Format("SELECT {0} FROM {1} WHERE {2}", fieldList, tableSetting.TableName, tableSetting.WhereClause);
             }
             else
             {
-                whereClause = string.Format("SELECT {0} FROM {1}", fieldList, tableSetting.TableName);
+                sql = string.Format("SELECT {0} FROM {1}", fieldList, tableSetting.TableName);
             }
 
-            table = OleDbHelper.ExecuteDataset(config.ConnectionString, CommandType.Text, whereClause).Tables[0];
+            table = OleDbHelper.ExecuteDataset(config.ConnectionString, CommandType.Text, sql).Tables[0];
 
             // "*" is replaced with the bracketed column names of the result, so every INSERT names
             // its columns explicitly.
