@@ -30,9 +30,7 @@ namespace DataScripter.Common.Data
 
         public static string QuoteString(string str)
         {
-            string newStr = str;
-            newStr = str.Replace("'","''");
-            return newStr;
+            return str.Replace("'","''");
         }
 
         public static string AddParm(string WhereClause,string NewClause)
